@@ -1,0 +1,6 @@
+namespace Application.DTOs;
+
+public class AssignTechnicianDto
+{
+    public string? TechnicianId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Application.DTOs.Auth;
+
+public class RefreshTokenRequestDto
+{
+    public string RefreshToken { get; set; } = null!;
+}

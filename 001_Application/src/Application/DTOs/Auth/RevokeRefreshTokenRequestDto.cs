@@ -1,0 +1,6 @@
+namespace Application.DTOs.Auth;
+
+public class RevokeRefreshTokenRequestDto
+{
+    public string RefreshToken { get; set; } = null!;
+}
