@@ -10,5 +10,5 @@ public interface ICustomFieldValueService
     /// Validates and normalizes the input payload against the entity's active definitions.
     /// `existing` is the prior payload (pass null when creating).
     /// </summary>
-    Task<Dictionary<string, object?>> CleanAsync(string entityName, Dictionary<string, object?>? input, Dictionary<string, object?>? existing);
+    Task<Dictionary<string, object?>> CleanAsync(string entityName, Dictionary<string, object?>? input, Dictionary<string, object?>? existing = null);
 }

@@ -1,7 +1,4 @@
 using Application.DTOs;
-using Application.Interfaces;
-using Application.Mapping;
-using Core.Enums;
 using Core.Interfaces;
 using Core.Models;
 using Core.ValueObjects;

@@ -1,5 +1,4 @@
 using Application.DTOs;
-using Application.Interfaces;
 using AutoMapper;
 using Core.Entities;
 

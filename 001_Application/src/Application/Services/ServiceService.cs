@@ -89,7 +89,7 @@ public class ServiceService(
     public async Task UpdateAsync(int id, ServiceDto dto)
     {
         var now = DateTime.UtcNow;
-        var entity = await _repository.GetByIdAsync(id, track: true) ?? throw new NotFoundException("Service not found.");
+        var entity = await _repository.GetByIdAsync(id, tracking: true) ?? throw new NotFoundException("Service not found.");
         var oldStatusId = entity.StatusId;
         var oldTechnicianId = entity.TechnicianId;
 
@@ -108,7 +108,7 @@ public class ServiceService(
 
     public async Task AssignTechnicianAsync(int id, string? technicianId)
     {
-        var entity = await _repository.GetByIdAsync(id, track: true) ?? throw new NotFoundException("Service not found.");
+        var entity = await _repository.GetByIdAsync(id, tracking: true) ?? throw new NotFoundException("Service not found.");
 
         if (ServiceWorkflowRules.IsClosed(entity))
         {
@@ -128,7 +128,7 @@ public class ServiceService(
 
     public async Task ChangeStatusAsync(int id, int statusId, string? description)
     {
-        var entity = await _repository.GetByIdAsync(id, track: true) ?? throw new NotFoundException("Service not found.");
+        var entity = await _repository.GetByIdAsync(id, tracking: true) ?? throw new NotFoundException("Service not found.");
 
         if (statusId == entity.StatusId)
         {
@@ -162,7 +162,7 @@ public class ServiceService(
 
     public async Task DeleteAsync(int id)
     {
-        var entity = await _repository.GetByIdAsync(id, track: true) ?? throw new NotFoundException("Service not found.");
+        var entity = await _repository.GetByIdAsync(id, tracking: true) ?? throw new NotFoundException("Service not found.");
 
         await _repository.DeleteAsync(entity);
     }

@@ -9,7 +9,7 @@ public static class ServiceWorkflowRules
     public static bool IsClosed(Service service) => service.StatusId == ServiceStatusIds.Closed;
 
     public static bool IsAccepted(Service service) =>
-        service.StatusId is not ServiceStatusIds.Registered and not ServiceStatusIds.Assigned;
+        service.StatusId is not ServiceStatusIds.New and not ServiceStatusIds.Assigned;
 
     public static void ApplyTechnician(Service service, string? technicianId, DateTime nowUtc)
     {
@@ -26,15 +26,15 @@ public static class ServiceWorkflowRules
         if (newTechnicianId is null)
         {
             service.AssignedDateTime = null;
-            if (service.StatusId is ServiceStatusIds.Assigned or ServiceStatusIds.Accepted)
+            if (service.StatusId is ServiceStatusIds.Assigned or ServiceStatusIds.Open)
             {
-                service.StatusId = ServiceStatusIds.Registered;
+                service.StatusId = ServiceStatusIds.New;
             }
         }
         else
         {
             service.AssignedDateTime = nowUtc;
-            if (service.StatusId is >= 0 and <= ServiceStatusIds.Accepted)
+            if (service.StatusId is >= 0 and <= ServiceStatusIds.Open)
             {
                 service.StatusId = ServiceStatusIds.Assigned;
             }
@@ -66,7 +66,7 @@ public static class ServiceWorkflowRules
     }
 
     public static int InitialStatus(string? technicianId) =>
-        string.IsNullOrWhiteSpace(technicianId) ? ServiceStatusIds.Registered : ServiceStatusIds.Assigned;
+        string.IsNullOrWhiteSpace(technicianId) ? ServiceStatusIds.New : ServiceStatusIds.Assigned;
 
     public static void EnsureTimesValid(Service service)
     {

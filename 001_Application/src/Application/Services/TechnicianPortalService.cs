@@ -57,7 +57,7 @@ public class TechnicianPortalService : ITechnicianPortalService
         {
             Assigned = counts.Where(x => x.StatusId == ServiceStatusIds.Assigned).Sum(x => x.Count),
             InProgress = counts
-                .Where(x => x.StatusId is not ServiceStatusIds.Assigned and not ServiceStatusIds.Closed and not ServiceStatusIds.Registered)
+                .Where(x => x.StatusId is not ServiceStatusIds.Assigned and not ServiceStatusIds.Closed and not ServiceStatusIds.New)
                 .Sum(x => x.Count),
             PlannedToday = todays.TotalCount,
             ClosedThisMonth = await _repository.CountClosedBetweenAsync(monthStartUtc, DateTime.UtcNow.AddMinutes(1), technicianId),
@@ -93,7 +93,7 @@ public class TechnicianPortalService : ITechnicianPortalService
             throw new ValidationException("Only an Assigned service can be accepted.");
         }
 
-        entity.StatusId = ServiceStatusIds.Accepted;
+        entity.StatusId = ServiceStatusIds.Open;
         entity.AcceptedDateTime = DateTime.UtcNow;
 
         await _timeline.RecordAsync(entity, "Accepted", ServiceStatusIds.Assigned, "Service accepted");
@@ -159,12 +159,12 @@ public class TechnicianPortalService : ITechnicianPortalService
         return await _timeline.GetAsync(id);
     }
 
-    public async Task CloseAsync(int id, TechnicianServiceUpdateDto dto)
+    public async Task CloseAsync(int id, TechnicianServiceUpdateDto? dto)
     {
         Service entity = await GetOwnAsync(id);
         EnsureWorkable(entity);
 
-        await ApplyWorkAsync(entity, dto);
+        if (dto is not null) await ApplyWorkAsync(entity, dto);
 
         if (entity.CheckInDateTime is null)
         {

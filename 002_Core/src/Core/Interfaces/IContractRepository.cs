@@ -18,7 +18,7 @@ public interface IContractRepository
     Task<IReadOnlyDictionary<int, int>> GetServiceCountsAsync(IEnumerable<int> contractIds);
 
     /// <summary>Statuses are Active / Expired / Expiring Soon.</summary>
-    Task<(int Total, int Active, int Expired, int ExpiringSoon, decimal Remaining)> GetSummaryAsync(DateTime today);
+    Task<(int Active, int Expiring, int Expired, int Upcoming, decimal RemainingPayment)> GetSummaryAsync(DateTime today);
 
     /// <summary>Aggregates over the period - contracts by product, plus service counts.</summary>
     Task<IReadOnlyList<ProductReportRow>> GetProductReportAsync(DateTime? from, DateTime? to, DateTime today);

@@ -14,7 +14,7 @@ public class PagedQuery
     public void Normalize(int defaultPageSize = 25)
     {
         if (PageNumber <= 0) PageNumber = 1;
-        if (PageSize <= 0) PageSize = defaultPageSize;
+        if (PageSize <= 0 && PageSize != -1) PageSize = defaultPageSize; // -1 = every row (exports)
         if (PageSize > 500) PageSize = 500; // guard against unbounded page sizes
     }
 }

@@ -1,0 +1,6 @@
+namespace Application.DTOs;
+
+public class PeriodSpanDto : MasterDto
+{
+    public int Months { get; set; } = 12;
+}

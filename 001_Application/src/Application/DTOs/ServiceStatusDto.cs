@@ -1,0 +1,12 @@
+namespace Application.DTOs;
+
+public class ServiceStatusDto
+{
+    public int Id { get; set; }
+    public string Name { get; set; } = string.Empty;
+    public string? ColorCode { get; set; }
+    public bool ShowTechnician { get; set; }
+    public bool IsActive { get; set; } = true;
+    public int SortOrder { get; set; }
+    public bool IsSystem { get; set; }
+}

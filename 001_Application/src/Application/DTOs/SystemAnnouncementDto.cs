@@ -1,0 +1,11 @@
+namespace Application.DTOs;
+
+public class SystemAnnouncementDto
+{
+    public int Id { get; set; }
+    public string Title { get; set; } = string.Empty;
+    public string Message { get; set; } = string.Empty;
+    public bool IsActive { get; set; } = true;
+    public string? CreatedBy { get; set; }
+    public DateTime CreatedDate { get; set; }
+}

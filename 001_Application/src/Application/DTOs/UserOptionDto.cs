@@ -1,0 +1,7 @@
+namespace Application.DTOs;
+
+public class UserOptionDto
+{
+    public string Id { get; set; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
+}

@@ -1,0 +1,3 @@
+namespace Application.Exceptions;
+
+public class AuthException(string message) : Exception(message);

@@ -1,0 +1,3 @@
+namespace Application.Exceptions;
+
+public class NotFoundException(string message) : Exception(message);

@@ -1,0 +1,3 @@
+namespace Application.Exceptions;
+
+public class ValidationException(string message) : Exception(message);
