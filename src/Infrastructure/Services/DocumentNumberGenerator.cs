@@ -15,7 +15,7 @@ public class DocumentNumberGenerator(AppDbContext db, IAppSettingsCache settings
 
     private async Task<string> NextAsync(string sequence)
     {
-        var next = await db.Database.SqlQueryRaw<long>($"SELECT nextval('\"{sequence}\"') AS \"Value\"").SingleAsync();
+        var next = await db.Database.SqlQueryRaw<long>("SELECT nextval({0}::regclass) AS \"Value\"", sequence).SingleAsync();
         return next.ToString("000");
     }
 }
