@@ -46,7 +46,7 @@ public class ReportTests(ApiFactory api)
         var future = BusinessTime.Today.AddDays(1).ToString("yyyy-MM-dd");
         Assert.Empty((await Admin.GetFromJsonAsync<List<ProductReportRow>>($"api/reports/products?from={future}"))!);
         using (var workbook = await Workbook("api/reports/products/export", "Product_Report_"))
-            Assert.Equal(products.Count + 1, workbook.Worksheet(1).LastRowUsed()!.RowNumber());
+            Assert.Equal(products!.Count + 1, workbook.Worksheet(1).LastRowUsed()!.RowNumber());
     }
 
     private async Task<XLWorkbook> Workbook(string url, string fileName)
