@@ -35,6 +35,18 @@ internal static class QueryExtensions
         return new PagedList<T> { Items = await source.ToListAsync(), TotalCount = total };
     }
 
+    public static Task InsertAsync<T>(this AppDbContext db, T entity) where T : class
+    {
+        db.Add(entity);
+        return db.SaveChangesAsync();
+    }
+
+    public static Task RemoveAsync<T>(this AppDbContext db, T entity) where T : class
+    {
+        db.Remove(entity);
+        return db.SaveChangesAsync();
+    }
+
     /// <summary>Saves an entity that may have been read without tracking.</summary>
     public static Task SaveAsync<T>(this AppDbContext db, T entity) where T : class
     {

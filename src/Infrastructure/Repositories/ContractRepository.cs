@@ -50,19 +50,11 @@ public class ContractRepository(AppDbContext db) : IContractRepository
         await WithNames(db.Contracts.AsNoTracking()).Where(x => x.CustomerId == customerId)
             .OrderByDescending(x => x.StartDate).ToListAsync();
 
-    public async Task AddAsync(Contract entity)
-    {
-        db.Contracts.Add(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task AddAsync(Contract entity) => db.InsertAsync(entity);
 
     public Task UpdateAsync(Contract entity) => db.SaveAsync(entity);
 
-    public async Task DeleteAsync(Contract entity)
-    {
-        db.Contracts.Remove(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task DeleteAsync(Contract entity) => db.RemoveAsync(entity);
 
     public Task<bool> SerialNoExistsAsync(string serialNo, int? excludeId = null) =>
         db.Contracts.AnyAsync(x => x.SerialNo != null && x.SerialNo.ToLower() == serialNo.ToLower() && x.Id != excludeId);

@@ -15,19 +15,11 @@ public class CustomFieldDefinitionRepository(AppDbContext db) : ICustomFieldDefi
 
     public Task<CustomFieldDefinition?> GetByIdAsync(int id) => db.CustomFieldDefinitions.FirstOrDefaultAsync(x => x.Id == id);
 
-    public async Task AddAsync(CustomFieldDefinition entity)
-    {
-        db.CustomFieldDefinitions.Add(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task AddAsync(CustomFieldDefinition entity) => db.InsertAsync(entity);
 
     public Task UpdateAsync(CustomFieldDefinition entity) => db.SaveAsync(entity);
 
-    public async Task DeleteAsync(CustomFieldDefinition entity)
-    {
-        db.CustomFieldDefinitions.Remove(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task DeleteAsync(CustomFieldDefinition entity) => db.RemoveAsync(entity);
 
     public Task<bool> KeyExistsAsync(string entityName, string fieldKey, int? excludeId = null) =>
         db.CustomFieldDefinitions.AnyAsync(x => x.EntityName == entityName && x.FieldKey == fieldKey && x.Id != excludeId);

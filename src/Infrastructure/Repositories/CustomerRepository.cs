@@ -43,19 +43,11 @@ public class CustomerRepository(AppDbContext db) : ICustomerRepository
         return await rows.OrderBy(x => x.Name).Take(take).ToListAsync();
     }
 
-    public async Task AddAsync(Customer entity)
-    {
-        db.Customers.Add(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task AddAsync(Customer entity) => db.InsertAsync(entity);
 
     public Task UpdateAsync(Customer entity) => db.SaveAsync(entity);
 
-    public async Task DeleteAsync(Customer entity)
-    {
-        db.Customers.Remove(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task DeleteAsync(Customer entity) => db.RemoveAsync(entity);
 
     public Task<bool> ExistsByNameAsync(string name, int? excludeId = null) =>
         db.Customers.AnyAsync(x => x.Name.ToLower() == name.ToLower() && x.Id != excludeId);

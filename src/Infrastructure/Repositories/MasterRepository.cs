@@ -25,19 +25,11 @@ public class MasterRepository<T>(AppDbContext db) : IMasterRepository<T> where T
     public Task<T?> GetByNameAsync(string name) =>
         db.Set<T>().FirstOrDefaultAsync(x => x.Name.ToLower() == name.ToLower());
 
-    public async Task AddAsync(T entity)
-    {
-        db.Add(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task AddAsync(T entity) => db.InsertAsync(entity);
 
     public Task UpdateAsync(T entity) => db.SaveAsync(entity);
 
-    public async Task DeleteAsync(T entity)
-    {
-        db.Remove(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task DeleteAsync(T entity) => db.RemoveAsync(entity);
 
     public Task<bool> IsInUseAsync(int id) => typeof(T).Name switch
     {

@@ -59,19 +59,11 @@ public class ServiceRepository(AppDbContext db) : IServiceRepository
         return (tracking ? rows : rows.AsNoTracking()).FirstOrDefaultAsync(x => x.Id == id);
     }
 
-    public async Task AddAsync(Service entity)
-    {
-        db.Services.Add(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task AddAsync(Service entity) => db.InsertAsync(entity);
 
     public Task UpdateAsync(Service entity) => db.SaveAsync(entity);
 
-    public async Task DeleteAsync(Service entity)
-    {
-        db.Services.Remove(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task DeleteAsync(Service entity) => db.RemoveAsync(entity);
 
     public async Task<IReadOnlyList<StatusCount>> GetStatusCountsAsync(string? technicianId = null) =>
         await ForTechnician(technicianId)

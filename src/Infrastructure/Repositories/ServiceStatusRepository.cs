@@ -13,19 +13,11 @@ public class ServiceStatusRepository(AppDbContext db) : IServiceStatusRepository
 
     public Task<M_ServiceStatus?> GetByIdAsync(int id) => db.ServiceStatuses.FirstOrDefaultAsync(x => x.Id == id);
 
-    public async Task AddAsync(M_ServiceStatus entity)
-    {
-        db.ServiceStatuses.Add(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task AddAsync(M_ServiceStatus entity) => db.InsertAsync(entity);
 
     public Task UpdateAsync(M_ServiceStatus entity) => db.SaveAsync(entity);
 
-    public async Task DeleteAsync(M_ServiceStatus entity)
-    {
-        db.ServiceStatuses.Remove(entity);
-        await db.SaveChangesAsync();
-    }
+    public Task DeleteAsync(M_ServiceStatus entity) => db.RemoveAsync(entity);
 
     public Task<bool> ExistsByNameAsync(string name, int? excludeId = null) =>
         db.ServiceStatuses.AnyAsync(x => x.Name.ToLower() == name.ToLower() && x.Id != excludeId);
