@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using Application.DTOs;
 using Application.Services;
 using Infrastructure.Identity;
@@ -29,7 +30,7 @@ public class SettingsController(IAppSettingService settings) : ControllerBase
 
     [Authorize(Roles = Roles.Admin)]
     [HttpPut("logo")]
-    public async Task<IActionResult> UpdateLogo(IFormFile file)
+    public async Task<IActionResult> UpdateLogo([Required] IFormFile file)
     {
         using var content = new MemoryStream();
         await file.CopyToAsync(content);
