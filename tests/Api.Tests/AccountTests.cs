@@ -30,7 +30,7 @@ public class AccountTests(ApiFactory api)
 
         var logo = new ByteArrayContent([1, 2, 3]);
         logo.Headers.ContentType = new MediaTypeHeaderValue("image/png");
-        await Refused(HttpStatusCode.BadRequest, Admin.PutAsync("api/settings/logo", new MultipartFormDataContent { { logo, "logo", "logo.png" } }));
+        await Refused(HttpStatusCode.BadRequest, Admin.PutAsync("api/settings/logo", new MultipartFormDataContent { { new ByteArrayContent([1]), "logo", "logo.png" } }));
         await Send(Admin.PutAsync("api/settings/logo", new MultipartFormDataContent { { logo, "file", "logo.png" } }));
         var (_, technician) = await api.NewTechnicianAsync();
         var download = await Send(technician.GetAsync("api/settings/logo"));
