@@ -7,6 +7,13 @@ if ! command -v pg_ctlcluster >/dev/null || [ ! -d /usr/lib/postgresql/15 ]; the
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql-15 >/dev/null
 fi
 [ -d /etc/postgresql/15/main ] || pg_createcluster 15 main >/dev/null
-pg_ctlcluster 15 main status >/dev/null 2>&1 || pg_ctlcluster 15 main start
-for _ in $(seq 1 30); do pg_isready -q -h localhost && break; sleep 1; done
+# Ask the socket itself, as psql below does: a pid file left by a machine snapshot says nothing.
+# With no answer at all (2), start it, and again while it stays silent.
+for _ in $(seq 1 30); do
+    ready=0; pg_isready -q || ready=$?
+    [ "$ready" = 0 ] && break
+    [ "$ready" = 2 ] && { pg_ctlcluster 15 main start || true; }
+    sleep 1
+done
+pg_isready -q || { tail -n 20 /var/log/postgresql/postgresql-15-main.log; exit 1; }
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres';\"" >/dev/null
