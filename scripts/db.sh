@@ -15,5 +15,5 @@ for _ in $(seq 1 30); do
     [ "$ready" = 2 ] && { pg_ctlcluster 15 main start || true; }
     sleep 1
 done
-pg_isready -q || { tail -n 20 /var/log/postgresql/postgresql-15-main.log; exit 1; }
+[ "$ready" = 0 ] || { tail -n 20 /var/log/postgresql/postgresql-15-main.log; exit 1; }
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres';\"" >/dev/null
