@@ -47,7 +47,7 @@ public class AccountTests(ApiFactory api)
     }
 
     [Fact]
-    public async Task Sign_in_refreshes_by_rotation_revokes_and_changes_the_password()
+    public async Task Sign_in_refreshes_by_rotation_revokes_changes_the_password_and_locks_after_failed_attempts()
     {
         var (_, technician) = await api.NewTechnicianAsync();
         var me = (await technician.GetFromJsonAsync<AuthenticatedUserDto>("api/auth/me"))!;
@@ -70,6 +70,10 @@ public class AccountTests(ApiFactory api)
 
         var profile = await Read<AuthenticatedUserDto>(technician.PutAsJsonAsync("api/auth/profile", new UpdateProfileRequestDto { FullName = "Renamed", Email = "r@example.com" }));
         Assert.Equal(("Renamed", "r@example.com"), (profile.FullName, profile.Email));
+
+        for (var i = 0; i < 5; i++)
+            await Refused(HttpStatusCode.Unauthorized, client.PostAsJsonAsync("api/auth/login", new LoginRequestDto { UserName = me.UserName, Password = "wrong" }));
+        Assert.Contains("locked", await Refused(HttpStatusCode.Unauthorized, client.PostAsJsonAsync("api/auth/login", new LoginRequestDto { UserName = me.UserName, Password = "New@12345" })));
     }
 
     [Fact]

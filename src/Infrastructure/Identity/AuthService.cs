@@ -20,8 +20,15 @@ public class AuthService(AppDbContext db, UserManager<AppUser> userManager, IOpt
     public async Task<AuthResponseDto> LoginAsync(LoginRequestDto request, string? ipAddress = null, string? userAgent = null, CancellationToken cancellationToken = default)
     {
         var user = await userManager.FindByNameAsync(request.UserName.Trim());
+        if (user is not null && await userManager.IsLockedOutAsync(user))
+            throw new AuthException("This account is locked; try again later.");
         if (user is null || !await userManager.CheckPasswordAsync(user, request.Password))
+        {
+            if (user is not null)
+                await userManager.AccessFailedAsync(user);
             throw new AuthException("Invalid user name or password.");
+        }
+        await userManager.ResetAccessFailedCountAsync(user);
         if (!user.IsActive)
             throw new AuthException("This account is inactive.");
 
