@@ -1,4 +1,5 @@
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
 using Core.Models;
 using Microsoft.EntityFrameworkCore;
 
@@ -6,9 +7,9 @@ namespace Infrastructure.Persistence;
 
 internal static class QueryExtensions
 {
-    /// <summary>Contains-style, case-insensitive match pattern for ILIKE; null when there is no search.</summary>
+    /// <summary>Contains-style, case-insensitive match pattern for ILIKE with escape character \ (its own \, % and _ escaped); null when there is no search.</summary>
     public static string? SearchPattern(this PagedQuery query) =>
-        string.IsNullOrWhiteSpace(query.Search) ? null : $"%{query.Search.Trim()}%";
+        string.IsNullOrWhiteSpace(query.Search) ? null : $"%{Regex.Replace(query.Search.Trim(), @"[\\%_]", @"\$0")}%";
 
     /// <summary>Sorts by the column that SortField names (a DTO property that the entity shares), else by the fallback.</summary>
     public static IQueryable<T> Sort<T>(this IQueryable<T> source, PagedQuery query,

@@ -30,12 +30,12 @@ public class ContractRepository(AppDbContext db) : IContractRepository
         if (!string.IsNullOrWhiteSpace(query.Status))
             rows = ByStatus(rows, query.Status, today.Date);
         if (query.SearchPattern() is { } pattern)
-            rows = rows.Where(x => EF.Functions.ILike(x.ContractNo, pattern)
-                || EF.Functions.ILike(x.Customer.Name, pattern)
-                || EF.Functions.ILike(x.SerialNo ?? "", pattern)
-                || EF.Functions.ILike(x.ContactPerson ?? "", pattern)
-                || EF.Functions.ILike(x.ContactNumber ?? "", pattern)
-                || EF.Functions.ILike(x.Description ?? "", pattern));
+            rows = rows.Where(x => EF.Functions.ILike(x.ContractNo, pattern, @"\")
+                || EF.Functions.ILike(x.Customer.Name, pattern, @"\")
+                || EF.Functions.ILike(x.SerialNo ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.ContactPerson ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.ContactNumber ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.Description ?? "", pattern, @"\"));
 
         return rows.Sort(query, x => x.CreatedDate, fallbackDescending: true).ToPagedAsync(query);
     }

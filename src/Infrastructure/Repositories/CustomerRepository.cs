@@ -16,14 +16,14 @@ public class CustomerRepository(AppDbContext db) : ICustomerRepository
         if (query.IsActive is not null)
             rows = rows.Where(x => x.IsActive == query.IsActive);
         if (query.SearchPattern() is { } pattern)
-            rows = rows.Where(x => EF.Functions.ILike(x.Name, pattern)
-                || EF.Functions.ILike(x.ContactPerson ?? "", pattern)
-                || EF.Functions.ILike(x.PrimaryContactPerson ?? "", pattern)
-                || EF.Functions.ILike(x.Phone ?? "", pattern)
-                || EF.Functions.ILike(x.AltPhone ?? "", pattern)
-                || EF.Functions.ILike(x.Email ?? "", pattern)
-                || EF.Functions.ILike(x.PAN ?? "", pattern)
-                || EF.Functions.ILike(x.GSTIN ?? "", pattern));
+            rows = rows.Where(x => EF.Functions.ILike(x.Name, pattern, @"\")
+                || EF.Functions.ILike(x.ContactPerson ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.PrimaryContactPerson ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.Phone ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.AltPhone ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.Email ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.PAN ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.GSTIN ?? "", pattern, @"\"));
 
         return rows.Sort(query, x => x.Name).ToPagedAsync(query);
     }
@@ -34,11 +34,11 @@ public class CustomerRepository(AppDbContext db) : ICustomerRepository
     {
         var rows = db.Customers.AsNoTracking().Where(x => x.IsActive);
         if (new PagedQuery { Search = search }.SearchPattern() is { } pattern)
-            rows = rows.Where(x => EF.Functions.ILike(x.Name, pattern)
-                || EF.Functions.ILike(x.ContactPerson ?? "", pattern)
-                || EF.Functions.ILike(x.PrimaryContactPerson ?? "", pattern)
-                || EF.Functions.ILike(x.Phone ?? "", pattern)
-                || EF.Functions.ILike(x.Email ?? "", pattern));
+            rows = rows.Where(x => EF.Functions.ILike(x.Name, pattern, @"\")
+                || EF.Functions.ILike(x.ContactPerson ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.PrimaryContactPerson ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.Phone ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.Email ?? "", pattern, @"\"));
 
         return await rows.OrderBy(x => x.Name).Take(take).ToListAsync();
     }

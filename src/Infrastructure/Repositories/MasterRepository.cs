@@ -15,7 +15,7 @@ public class MasterRepository<T>(AppDbContext db) : IMasterRepository<T> where T
         if (activeOnly)
             rows = rows.Where(x => x.IsActive);
         if (query.SearchPattern() is { } pattern)
-            rows = rows.Where(x => EF.Functions.ILike(x.Name, pattern));
+            rows = rows.Where(x => EF.Functions.ILike(x.Name, pattern, @"\"));
 
         return rows.Sort(query, x => x.Name).ToPagedAsync(query);
     }

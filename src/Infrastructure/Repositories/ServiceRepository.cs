@@ -44,11 +44,11 @@ public class ServiceRepository(AppDbContext db) : IServiceRepository
         }
 
         if (query.SearchPattern() is { } pattern)
-            rows = rows.Where(x => EF.Functions.ILike(x.ServiceNo, pattern)
-                || EF.Functions.ILike(x.Customer.Name, pattern)
-                || EF.Functions.ILike(x.ContactPerson ?? "", pattern)
-                || EF.Functions.ILike(x.ContactNumber ?? "", pattern)
-                || EF.Functions.ILike(x.ReportedIssue ?? "", pattern));
+            rows = rows.Where(x => EF.Functions.ILike(x.ServiceNo, pattern, @"\")
+                || EF.Functions.ILike(x.Customer.Name, pattern, @"\")
+                || EF.Functions.ILike(x.ContactPerson ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.ContactNumber ?? "", pattern, @"\")
+                || EF.Functions.ILike(x.ReportedIssue ?? "", pattern, @"\"));
 
         return rows.Sort(query, x => x.CreatedDate, fallbackDescending: true).ToPagedAsync(query);
     }
