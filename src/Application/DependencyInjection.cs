@@ -1,5 +1,7 @@
+using Application.DTOs;
 using Application.Mappings;
 using Application.Services;
+using Core.Entities;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Application.DependencyInjection;
@@ -9,12 +11,12 @@ public static class DependencyInjection
     public static IServiceCollection AddApplication(this IServiceCollection services)
     {
         // Master data — generic CRUD.
-        services.AddScoped<IMasterService<Core.Entities.M_Area, Application.DTOs.MasterDto>, Application.Services.MasterService<Core.Entities.M_Area, Application.DTOs.MasterDto>>();
-        services.AddScoped<IMasterService<Core.Entities.M_ServiceType, Application.DTOs.MasterDto>, Application.Services.MasterService<Core.Entities.M_ServiceType, Application.DTOs.MasterDto>>();
-        services.AddScoped<IMasterService<Core.Entities.M_IssueType, Application.DTOs.MasterDto>, Application.Services.MasterService<Core.Entities.M_IssueType, Application.DTOs.MasterDto>>();
-        services.AddScoped<IMasterService<Core.Entities.M_ProductServiceItem, Application.DTOs.MasterDto>, Application.Services.MasterService<Core.Entities.M_ProductServiceItem, Application.DTOs.MasterDto>>();
-        services.AddScoped<IMasterService<Core.Entities.M_ContractType, Application.DTOs.MasterDto>, Application.Services.MasterService<Core.Entities.M_ContractType, Application.DTOs.MasterDto>>();
-        services.AddScoped<IMasterService<Core.Entities.M_PeriodSpan, Application.DTOs.PeriodSpanDto>, Application.Services.MasterService<Core.Entities.M_PeriodSpan, Application.DTOs.PeriodSpanDto>>();
+        services.AddScoped<IMasterService<M_Area, MasterDto>, MasterService<M_Area, MasterDto>>();
+        services.AddScoped<IMasterService<M_ServiceType, MasterDto>, MasterService<M_ServiceType, MasterDto>>();
+        services.AddScoped<IMasterService<M_IssueType, MasterDto>, MasterService<M_IssueType, MasterDto>>();
+        services.AddScoped<IMasterService<M_ProductServiceItem, MasterDto>, MasterService<M_ProductServiceItem, MasterDto>>();
+        services.AddScoped<IMasterService<M_ContractType, MasterDto>, MasterService<M_ContractType, MasterDto>>();
+        services.AddScoped<IMasterService<M_PeriodSpan, PeriodSpanDto>, MasterService<M_PeriodSpan, PeriodSpanDto>>();
         services.AddScoped<IServiceStatusService, ServiceStatusService>();
 
         // Custom fields — definition maintenance plus value validation.

@@ -5,5 +5,5 @@ internal static class TextValue
     public static string? Clean(string? value) => string.IsNullOrWhiteSpace(value) ? null : value.Trim();
 
     public static string? Upper(string? value) =>
-        TextValue.Clean(value)?.ToUpperInvariant();
+        Clean(value)?.ToUpperInvariant();
 }
