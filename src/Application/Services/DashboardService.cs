@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Application.DTOs;
+using Core.Constants;
 using Core.Interfaces;
 using Core.Models;
 using Core.ValueObjects;
@@ -28,7 +29,7 @@ namespace Application.Services
         public async Task<AdminDashboardDto> GetAdminDashboardAsync()
         {
             var today = BusinessTime.Today;
-            var monthStartUtc = BusinessTime.StartOfDayUtc(new System.DateTime(today.Year, today.Month, 1));
+            var monthStartUtc = BusinessTime.StartOfDayUtc(new DateTime(today.Year, today.Month, 1));
 
             var statusCounts = await _serviceRepository.GetStatusCountsAsync();
 
@@ -76,7 +77,7 @@ namespace Application.Services
                 UnassignedServices = unassigned.TotalCount,
                 PlannedToday = plannedToday.TotalCount,
                 // "This month" = completed so far this month, so elapsed time counts rather than a fixed window.
-                ClosedThisMonth = await _serviceRepository.CountClosedBetweenAsync(monthStartUtc, System.DateTime.UtcNow.AddMinutes(1)),
+                ClosedThisMonth = await _serviceRepository.CountClosedBetweenAsync(monthStartUtc, DateTime.UtcNow.AddMinutes(1)),
                 ServicesByStatus = statusCounts,
                 RecentServices = await _serviceDtoFactory.CreateAsync(recent.Items),
                 ExpiringContracts = expiring.Items
@@ -86,7 +87,7 @@ namespace Application.Services
             // status NAME, so renaming a status (or localizing it) can't change this figure.
             foreach (var item in statusCounts)
             {
-                if (item.StatusId != 4)
+                if (item.StatusId != ServiceStatusIds.Closed)
                     dto.OpenServices += item.Count;
             }
 

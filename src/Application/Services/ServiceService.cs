@@ -57,7 +57,7 @@ public class ServiceService(
     public async Task<ServiceDto> CreateAsync(ServiceDto dto)
     {
         var now = DateTime.UtcNow;
-        var entity = new Service { StatusId = 1 };
+        var entity = new Service { StatusId = ServiceStatusIds.New };
 
         await ApplyDetailsAsync(dto, entity);
         await ApplyTechnicianAsync(entity, dto.TechnicianId, now);
@@ -100,7 +100,7 @@ public class ServiceService(
         await _timeline.RecordChangesAsync(entity, oldStatusId, oldTechnicianId, dto.StatusDescription);
         ApplyTimes(dto, entity);
 
-        entity.CustomFields = await _customFields.CleanAsync("Service", dto.CustomFields, (Dictionary<string, object>)entity.CustomFields);
+        entity.CustomFields = await _customFields.CleanAsync("Service", dto.CustomFields, entity.CustomFields);
         entity.ModifiedBy = await _currentUser.GetUserNameAsync();
         entity.ModifiedDate = now;
         await _repository.UpdateAsync(entity);

@@ -1,4 +1,6 @@
 using Application.DTOs;
+using Application.Exceptions;
+using Core.Constants;
 using Core.Entities;
 using Core.Interfaces;
 
@@ -66,11 +68,11 @@ public class ServiceTimelineService : IServiceTimelineService
     {
         bool statusChanged = service.StatusId != oldStatusId;
         bool manualStatusChange =
-            statusChanged && !Core.Constants.ServiceStatusIds.WorkflowOnly.Contains(service.StatusId);
+            statusChanged && !ServiceStatusIds.WorkflowOnly.Contains(service.StatusId);
 
         if (manualStatusChange && string.IsNullOrWhiteSpace(statusDescription))
         {
-            throw new Application.Exceptions.ValidationException(
+            throw new ValidationException(
                 "Please enter a description for the status change.");
         }
 
@@ -90,7 +92,7 @@ public class ServiceTimelineService : IServiceTimelineService
 
         if (manualStatusChange)
         {
-            string eventType = service.StatusId == 4 ? "Closed" : "StatusChanged";
+            string eventType = service.StatusId == ServiceStatusIds.Closed ? "Closed" : "StatusChanged";
             await RecordAsync(service, eventType, oldStatusId, statusDescription);
         }
     }
