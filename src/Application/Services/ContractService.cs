@@ -232,8 +232,6 @@ public static class ContractStatusRules
 
     public static DateTime CalculateEndDate(DateTime startDate, int months)
     {
-        DateTime date = startDate.Date;
-        date = date.AddMonths(months);
-        return date.AddDays(-1);
+        return startDate.Date.AddMonths(months).AddDays(-1);
     }
 }
